@@ -1,0 +1,13 @@
+namespace RentaRa.WICReader
+{
+    using System.Runtime.CompilerServices;
+
+    internal enum AuthenticationMethod
+    {
+        KDS_PRODUCTION_KEYS,
+        KDS_TEST_KEYS,
+        HARDCODED_TEST_KEYS,
+        SC_PRODUCTION_KEYS,
+        SC_TEST_KEYS
+    }
+}
