@@ -6,12 +6,6 @@ using System.Linq;
 
 namespace RentaRa.WICReader.Controllers
 {
-    internal interface IWICDataController
-    {
-        bool FieldChanged(string fieldName);
-        string FieldValue(string fieldName);
-    }
-
     internal class RecordController : IWICDataController
     {
         #region EVENT

@@ -1,6 +1,6 @@
 namespace RentaRa.WICReader.Controllers
 {
-    internal abstract class WICDataController
+    internal abstract class WICDataController : IWICDataController
     {
         private File wicFile;
 
@@ -69,6 +69,16 @@ namespace RentaRa.WICReader.Controllers
         public abstract void Copy(WICDataController dataController);
         
         public abstract bool HasChanges();
+
+        bool IWICDataController.FieldChanged(string fieldName)
+        {
+            return HasChanges();
+        }
+
+        string IWICDataController.FieldValue(string fieldName)
+        {
+            return GetFieldValue(fieldName);
+        }
 
 
     }

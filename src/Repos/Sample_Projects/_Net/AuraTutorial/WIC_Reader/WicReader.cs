@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using RentaRa.WICReader.APDUCommands;
 using RentaRa.Utils;
 using RentaRa.SCReader;
-using RentaRa.WICReader.Tag;
 
 namespace RentaRa.WICReader
 {
@@ -219,8 +218,8 @@ namespace RentaRa.WICReader
             {
                 r.GetBytes(inputDataBlock);
             }
-            SelectFile(FILEID.MFWIC);
-            SelectFile(FILEID.DFAPPWIC);            
+            SelectFile(FILEID.MF);
+            SelectFile(FILEID.DFWIC);            
             byte[] result = ExecuteCommand(wicCommandsProvider.InternalAuthenticate(new AccessCode("WICSC2").Code, 10, inputDataBlock));
             byte[] mkauth = GetDiversifiedKeyValue(MotherKey.MKAUTH, CSN);
             byte[] cmac = WICReaderUtils.TripleDES_16(mkauth, inputDataBlock);
@@ -246,7 +245,7 @@ namespace RentaRa.WICReader
             }
             int currentCTC = CTC;
             currentCTC++;
-            SelectFile(FILEID.CTC);
+            SelectFile(FILEID.EFWICTRANSCTR);
             byte[] newCtc = BitConverter.GetBytes(currentCTC);
             if (BitConverter.IsLittleEndian)
             {
@@ -266,7 +265,7 @@ namespace RentaRa.WICReader
         public void ResetCTC()
         {
             int currentCTC = 0x00000000;
-            SelectFile(FILEID.CTC);
+            SelectFile(FILEID.EFWICTRANSCTR);
             byte[] newCtc = BitConverter.GetBytes(currentCTC);
             if (BitConverter.IsLittleEndian)
             {
@@ -325,7 +324,7 @@ namespace RentaRa.WICReader
             byte[] sCode = new byte[SECRET_CODE_LEN];
             Array.Copy(secretCode, 0, sCode, SECRET_CODE_LEN - secretCode.Length, secretCode.Length);
             
-            SelectFile(FILEID.MFWIC);
+            SelectFile(FILEID.MF);
             
             try
             {
@@ -362,7 +361,7 @@ namespace RentaRa.WICReader
             byte[] sCode = new byte[SECRET_CODE_LEN];
             Array.Copy(newSecretCode, 0, sCode, SECRET_CODE_LEN - newSecretCode.Length, newSecretCode.Length);
             
-            SelectFile(FILEID.MFWIC);
+            SelectFile(FILEID.MF);
             byte[] unlockKey = GetDiversifiedKeyValue(MotherKey.MKCARDSC1, CSN);
             UnlockCode(0, unlockKey, sCode);
             if(logger.IsDebugEnabled){
@@ -381,7 +380,7 @@ namespace RentaRa.WICReader
             }            
             try
             {                
-            	SelectFile(FILEID.MFWIC);
+            	SelectFile(FILEID.MF);
             	SelectFile((FILEID)0x3F02);
             	byte[] appData = GetApplicationData();
                 byte counter = 0;
@@ -416,7 +415,7 @@ namespace RentaRa.WICReader
             {
                 throw new WICReaderException("Invalid Input data block value.");
             }
-            SelectFile(FILEID.DFAPPWIC);
+            SelectFile(FILEID.DFWIC);
             byte[] result = ExecuteCommand(wicCommandsProvider.InternalAuthenticate(new AccessCode("SIGN").Code, 10, inputDataBlock));
             if(logger.IsDebugEnabled){
             	logger.Debug(string.Format("Signature: {0}", BinaryUtils.ByteArrayToHexString(result)));
@@ -469,7 +468,7 @@ namespace RentaRa.WICReader
                     {
                         file = SelectedMFDF;
                     }
-                    SelectFile(FILEID.PAN);
+                    SelectFile(FILEID.EFISSUER);
                     pan = ReadField("PAN");
                     if (file != null)
                     {
@@ -501,7 +500,7 @@ namespace RentaRa.WICReader
                     {
                         file = SelectedMFDF;
                     }
-                    SelectFile(FILEID.CSN);
+                    SelectFile(FILEID.EFCARD);
                     csn = ReadField("CSN");
                     if (file != null)
                     {
@@ -563,7 +562,7 @@ namespace RentaRa.WICReader
                     {
                         file = SelectedMFDF;
                     }
-                    SelectFile(FILEID.CTC);
+                    SelectFile(FILEID.EFWICTRANSCTR);
                     ctc = ReadField("CTC");
                     if (BitConverter.IsLittleEndian)
                     {
@@ -599,7 +598,7 @@ namespace RentaRa.WICReader
                     {
                         file = SelectedMFDF;
                     }
-                    SelectFile(FILEID.RDATE);
+                    SelectFile(FILEID.EFWICADMIN);
                     try
                     {
                         referenceDate = DateTime.MinValue.AddDays(1);
@@ -1068,7 +1067,7 @@ namespace RentaRa.WICReader
             {
                 file = SelectedMFDF;
             }
-            SelectFile(FILEID.WADMIN);
+            SelectFile(FILEID.EFWICADMIN);
             minorVersion = ReadStringField(1, "MIN_VER");
             majorVersion = ReadStringField(2, "MAJ_VER");
             if (file != null)
@@ -1091,7 +1090,7 @@ namespace RentaRa.WICReader
             }
             switch (file.FileType)
             {
-                case FileType.MasterFile:
+                case FileType.Master:
                     ExecuteCommand(wicCommandsProvider.SelectFile(fileId, 0));
                     break;
                 case FileType.Dedicated:
@@ -1121,7 +1120,7 @@ namespace RentaRa.WICReader
             {
                 throw new WICReaderException("File not found");
             }
-            if (file.FileType == FileType.MasterFile || file.FileType == FileType.Dedicated)
+            if (file.FileType == FileType.Master || file.FileType == FileType.Dedicated)
             {
                 throw new WICReaderException("Incorrect file type");
             }
