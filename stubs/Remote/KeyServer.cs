@@ -48,7 +48,7 @@ namespace eWIC.Remote
                     new Thread(() => Serve(connection)) { IsBackground = true }.Start();
                 }
             }
-            catch (SocketException)
+            catch (Exception e) when (e is SocketException || e is InvalidOperationException)
             {
                 // stopped
             }
