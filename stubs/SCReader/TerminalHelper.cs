@@ -11,12 +11,12 @@ namespace RentaRa.SCReader
     {
         public override uint DirectVerifyPin(ICard card, byte[] command)
         {
-            return DirectChangePinHash(card, command).Status;
+            return ((CTApi_CardTerminal)card.CardTerminal).Perform(card, command).Status;
         }
 
         public uint DirectChangePin(ICard card, byte[] command)
         {
-            return DirectChangePinHash(card, command).Status;
+            return ((CTApi_CardTerminal)card.CardTerminal).Perform(card, command).Status;
         }
 
         public APDUResponse DirectChangePinHash(ICard card, byte[] command)

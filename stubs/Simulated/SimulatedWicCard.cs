@@ -18,7 +18,7 @@ namespace RentaRa.Stubs
         private const ushort DFSYSTEM = 0x0100;
         private const ushort DFWIC = 0x1300;
         private const int OPEN = -1;
-        private const int PIN_TRIES = 3;
+        private const int MAX_TRIES = 3;
 
         private const ushort OK = 0x9000;
         private const ushort WRONG_LENGTH = 0x6700;
@@ -46,7 +46,7 @@ namespace RentaRa.Stubs
         private class SecretCode
         {
             public byte[] Value;
-            public int Tries = PIN_TRIES;
+            public int Tries = MAX_TRIES;
 
             public ushort Check(byte[] presented)
             {
@@ -56,7 +56,7 @@ namespace RentaRa.Stubs
                 }
                 if (presented.SequenceEqual(Value))
                 {
-                    Tries = PIN_TRIES;
+                    Tries = MAX_TRIES;
                     return OK;
                 }
                 Tries--;
@@ -308,7 +308,7 @@ namespace RentaRa.Stubs
             if (status == OK)
             {
                 pin.Value = data.Skip(4).ToArray();
-                pin.Tries = PIN_TRIES;
+                pin.Tries = MAX_TRIES;
             }
             return status;
         }
@@ -338,8 +338,8 @@ namespace RentaRa.Stubs
                     break;
                 case 0x05:
                     result = new byte[12];
-                    result[0] = PIN_TRIES;
-                    result[1] = (byte)((1 << (PIN_TRIES - pin.Tries)) - 1);
+                    result[0] = MAX_TRIES;
+                    result[1] = (byte)((1 << (MAX_TRIES - pin.Tries)) - 1);
                     break;
                 default:
                     return Reply(WRONG_DATA);
