@@ -1,5 +1,6 @@
 using System;
 using RentaRa.Stubs;
+using RentaRa.WICReader.Controllers;
 using Xunit;
 
 namespace RentaRa.WICReader.Tests
@@ -113,6 +114,19 @@ namespace RentaRa.WICReader.Tests
         }
 
         [Fact]
+        public void AdminVersionSetIsAChangeUntilReadAgain()
+        {
+            WicReader reader = OpenReader(new SimulatedWicCard(Pan, Csn, Pin, "07/04/10", 3, 12));
+            EFWICAdminRecordsController admin = ControllersFactory.CreateEFWICAdminRecordsController();
+
+            admin.MinVer = "1";
+            Assert.True(admin.HasChanges());
+            admin.Read(reader);
+            Assert.False(admin.HasChanges());
+            Assert.Equal("12", admin.MinVer);
+        }
+
+        [Fact]
         public void LunChecksThePanDigits()
         {
             Assert.Equal(0, OpenReader().LUN);
@@ -152,6 +166,21 @@ namespace RentaRa.WICReader.Tests
             reader.SelectFile(FILEID.MF);
             Assert.Equal(FILEID.MF, reader.SelectedMFDFID);
             Assert.Equal(FILEID.NONE, reader.SelectedEFID);
+        }
+
+        [Fact]
+        public void ReopenedSessionSelectsItsFilesAgain()
+        {
+            SimulatedWicCard card = new SimulatedWicCard(Pan, Csn, Pin, "07/04/10");
+            WicReader reader = OpenReader(card);
+            reader.SelectFile(FILEID.EFWICFP);
+            reader.CloseSession(false);
+            // Between the sessions the card is left on a file of another DF.
+            OpenReader(card).SelectFile(FILEID.EFCARD);
+
+            reader.OpenSession();
+            Assert.Equal(FILEID.NONE, reader.SelectedEFID);
+            Assert.Equal(new DateTime(2010, 7, 4), reader.ReferenceDate);
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using RentaRa.Stubs;
+using RentaRa.WICReader.Controllers;
 using RentaRa.WICReader.WICFiles;
 using Xunit;
 
@@ -77,6 +79,34 @@ namespace RentaRa.WICReader.Tests
             Assert.Equal(string.Empty, household.LastName);
             Assert.Equal(0UL, household.LocalAgencyPhone);
             Assert.Equal(ReferenceDate, household.IncomeDate);
+        }
+
+        [Fact]
+        public void DatesKeepTheCardsUsFormatUnderAnotherCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            try
+            {
+                WicReader reader = OpenReader();
+                Assert.Equal(ReferenceDate, reader.ReferenceDate);
+                HouseholdDemographics household = new HouseholdDemographics(reader);
+                household.IncomeDate = new DateTime(2006, 1, 31);
+                household.Update();
+                household.Read();
+                Assert.Equal(new DateTime(2006, 1, 31), household.IncomeDate);
+
+                FoodPackageRecordsController packages = ControllersFactory.CreateFoodPackageController();
+                RecordController package = packages.GetRecord(2);
+                package.SetFieldValue("START_DATE", "04/01/2005");
+                package.SetFieldValue("END_DATE", "04/30/2005");
+                package.SetFieldValue("ISS_SITEID", "12345");
+                Assert.Same(package, packages.GetRecord(new DateTime(2005, 4, 15)));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -218,6 +248,21 @@ namespace RentaRa.WICReader.Tests
         }
 
         [Fact]
+        public void ImmunizationControllerKeepsUserRecordNumbers()
+        {
+            ImmunizationRecordsController source = ControllersFactory.CreateClientImmunizationController();
+            source.SetCurrentRecord(2);
+            source.SetFieldValue("PART_ID", "2002");
+            source.SetFieldValue("IMMUN_CODE25", "V25");
+            Assert.Equal("2002", source.GetRecord(2).GetFieldValue("PART_ID"));
+
+            ImmunizationRecordsController copy = ControllersFactory.CreateClientImmunizationController();
+            copy.Copy(source);
+            Assert.Equal("2002", copy.GetRecord(2).GetFieldValue("PART_ID"));
+            Assert.Equal("V25", copy.GetRecord(2).GetFieldValue("IMMUN_CODE25"));
+        }
+
+        [Fact]
         public void FoodPackagesHoldBenefitsAndTheDataRecoveryFlag()
         {
             WicReader reader = OpenReader();
@@ -259,6 +304,21 @@ namespace RentaRa.WICReader.Tests
         }
 
         [Fact]
+        public void RemovedFoodPackageItemLeavesNoCopyBehind()
+        {
+            FoodPackageRecordController package =
+                (FoodPackageRecordController)ControllersFactory.CreateFoodPackageController().GetRecord(1);
+            package.AddItem("0200100350");
+            package.AddItem("0300200100");
+            package.AddItem("1912099999");
+
+            package.RemoveItem(package.GetItem(1));
+
+            Assert.Equal(new[] { "0300200100", "1912099999" },
+                package.FoodPackageItems.Cast<FoodPackageItemFacade>().Select(item => item.ItemValue));
+        }
+
+        [Fact]
         public void DataRecoveryFlagIsSetAndUncheckedOnTheCard()
         {
             WicReader reader = OpenReader();
@@ -270,6 +330,7 @@ namespace RentaRa.WICReader.Tests
             FoodPackages local = new FoodPackages(reader);
             local.UncheckDataRecoveryFlag(false);
             Assert.False(local.DataRecoveryFlagChecked());
+            Assert.Equal("  ", ((FoodPackageRecordsController)local.Controller).GetDFRFlag(reader));
             Assert.True(new FoodPackages(reader).DataRecoveryFlagChecked());
 
             new FoodPackages(reader).UncheckDataRecoveryFlag(true);
@@ -315,6 +376,7 @@ namespace RentaRa.WICReader.Tests
         [InlineData("EFHHDEMOG", "GUARDMI", "", "20", "")]
         [InlineData("EFWICFPACCESS", "STCH_CODE", "200", "C8", "200")]
         [InlineData("EFWICFPACCESS", "STCH_CODE", "", "00", "")]
+        [InlineData("EFWICADMIN", "MIN_VER", "1", "0001", "1")]
         public void FieldValuesConvertToCardBytesAndBack(string file, string field, string value, string hex, string read)
         {
             Field definition = WICData.GetField(file, field);

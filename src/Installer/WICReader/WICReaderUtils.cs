@@ -66,7 +66,7 @@ namespace RentaRa.WICReader
                 days |= data[1] & 0xff;
                 DateTime time = referenceDate;
                 time = time.AddDays((double) (days * sign));
-                return time.ToString("MM/dd/yyyy");
+                return time.ToString("MM/dd/yyyy", culture);
             }
             if (field.Type == RentaRa.WICReader.DataType.Byte)
             {
@@ -123,7 +123,8 @@ namespace RentaRa.WICReader
             {
                 throw new RentaRa.WICReader.WICReaderException("Data Type Not implemented yet");
             }
-            return BitConverter.GetBytes(Convert.ToInt16(data));
+            byte[] int16Bytes = BitConverter.GetBytes(Convert.ToInt16(data));
+            return new byte[] { int16Bytes[1], int16Bytes[0] };
         }
 
         public static byte[] DateStringToByteArray(DateTime referecenDate, string data)
@@ -134,7 +135,7 @@ namespace RentaRa.WICReader
             byte[] bytes = null;
             if (Math.Abs(span.Days) > 32676)
             {
-                throw new RentaRa.WICReader.WICReaderException(string.Format("Invalid Date value. Valid range between: {0} and {1}", referecenDate.AddDays(32676.0).ToString("MM/dd/yyyy"), referecenDate.AddDays(-32676.0).ToString("MM/dd/yyyy")));
+                throw new RentaRa.WICReader.WICReaderException(string.Format("Invalid Date value. Valid range between: {0} and {1}", referecenDate.AddDays(32676.0).ToString("MM/dd/yyyy", culture), referecenDate.AddDays(-32676.0).ToString("MM/dd/yyyy", culture)));
             }
             bytes = BitConverter.GetBytes(Math.Abs(span.Days));
             byte[] result = new byte[2];

@@ -146,6 +146,7 @@ namespace RentaRa.WICReader.Controllers
                         if (((FoodPackageItemFacade)this.items[i+1]).IsEmpty)
                                 break;
                         ((FoodPackageItemFacade)this.items[i+1]).CopyOn((FoodPackageItemFacade)this.items[i]);
+                        ((FoodPackageItemFacade)this.items[i+1]).SetAsEmpty();
                 }
         }
 

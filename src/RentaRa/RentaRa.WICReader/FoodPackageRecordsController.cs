@@ -48,7 +48,7 @@ namespace RentaRa.WICReader.Controllers
             if (value.Equals("FF"))
                 valueParsed = "255";
             else if (value.Equals("  "))
-                valueParsed = "00";
+                valueParsed = "32";
             this.GetRecord(5).SetFieldValue("DRF", valueParsed);
         }
 
@@ -87,8 +87,8 @@ namespace RentaRa.WICReader.Controllers
             {
                 if (record.RecordNumber != 5
                     && ! record.GetFieldValue("ISS_SITEID").Equals(string.Empty)
-                    && effectiveDate >= DateTime.Parse(record.GetFieldValue("START_DATE"))
-                    && effectiveDate <= DateTime.Parse(record.GetFieldValue("END_DATE")))
+                    && effectiveDate >= DateTime.Parse(record.GetFieldValue("START_DATE"), WICFiles.WICFile.Culture)
+                    && effectiveDate <= DateTime.Parse(record.GetFieldValue("END_DATE"), WICFiles.WICFile.Culture))
                         return record;
             }
             return null;

@@ -42,7 +42,7 @@ namespace RentaRa.WICReader.Controllers
 			get
 			{
                 if (currentRecord > 0)
-                    return GetRecord(currentRecord);
+                    return GetRecord(CurrentRecordNumber);
                 return null;
 			}
 		}
@@ -163,7 +163,7 @@ namespace RentaRa.WICReader.Controllers
         public override void Copy(WICDataController dataController)
 		{
 			foreach (RecordController record in this.records)
-				record.Copy(((RecordsController)dataController).GetRecord(record.RecordNumber));
+				record.Copy((RecordController)((RecordsController)dataController).records[record.RecordNumber-1]);
 		}
 
         protected void SendRecordsReadEvent()

@@ -33,28 +33,45 @@ namespace RentaRa.WICReader.Controllers
         {
             foreach (Record r in records)
                 r.setFieldValue((string)r.OrderedFields()[0], wicReader.ReadStringField(r.getRecordNumber(), (string)r.OrderedFields()[0]));
+            fieldsModified.Clear();
         }
 
         protected override void DoUpdate(WicReader wicReader)
         {
             foreach (Record r in records)
                 wicReader.UpdateRecord(r);
+            fieldsModified.Clear();
         }
 
         public string MinVer
         {
             get { return ((Record)records[0]).getFieldValue("MIN_VER"); }
-            set { ((Record)records[0]).setFieldValue("MIN_VER", value); }
+            set
+            {
+                if (!fieldsModified.ContainsKey("MIN_VER"))
+                    fieldsModified.Add("MIN_VER", MinVer);
+                ((Record)records[0]).setFieldValue("MIN_VER", value);
+            }
         }
         public string MajVer
         {
             get { return ((Record)records[1]).getFieldValue("MAJ_VER"); }
-            set { ((Record)records[1]).setFieldValue("MAJ_VER", value); }
+            set
+            {
+                if (!fieldsModified.ContainsKey("MAJ_VER"))
+                    fieldsModified.Add("MAJ_VER", MajVer);
+                ((Record)records[1]).setFieldValue("MAJ_VER", value);
+            }
         }
         public string RefDate
         {
             get { return ((Record)records[2]).getFieldValue("REF_DATE"); }
-            set { ((Record)records[2]).setFieldValue("REF_DATE", value); }
+            set
+            {
+                if (!fieldsModified.ContainsKey("REF_DATE"))
+                    fieldsModified.Add("REF_DATE", RefDate);
+                ((Record)records[2]).setFieldValue("REF_DATE", value);
+            }
         }
 
 

@@ -209,7 +209,7 @@ namespace RentaRa.WICReader.WICFiles
 
         private string DateTimeToString(DateTime value)
         {
-            return value.ToString("MM/dd/yyyy");
+            return value.ToString("MM/dd/yyyy", Culture);
         }
 
         private string NumberToString(Field field, object nmrValue)

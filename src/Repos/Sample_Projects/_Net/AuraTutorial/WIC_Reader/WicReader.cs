@@ -128,6 +128,8 @@ namespace RentaRa.WICReader
                 referenceDate = DateTime.MinValue;
                 minorVersion = null;
                 majorVersion = null;
+                selectedMFDF = null;
+                selectedEF = null;
                 readAccess.Clear();
                 updateAccess.Clear();
                 readAccess.Clear();
@@ -602,7 +604,7 @@ namespace RentaRa.WICReader
                     try
                     {
                         referenceDate = DateTime.MinValue.AddDays(1);
-                        if (!DateTime.TryParse(ReadStringField(3, "REF_DATE"), out referenceDate))
+                        if (!DateTime.TryParse(ReadStringField(3, "REF_DATE"), WICFiles.WICFile.Culture, System.Globalization.DateTimeStyles.None, out referenceDate))
                         {
                             referenceDate = new DateTime(2000, 1, 1);
                         }
