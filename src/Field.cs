@@ -12,10 +12,10 @@ namespace RentaRa.WICReader
 		public readonly ushort record;
 		public readonly bool trimZeros;
 
-		public Field(string fieldName, string userFielName, DataType type, byte length, ushort offset)
+		public Field(string fieldName, string userFieldName, DataType type, byte length, ushort offset)
 		{
 			this.FieldName = fieldName;
-			this.UserFieldName = userFielName;
+			this.UserFieldName = userFieldName;
 			this.Type = type;
 			this.Length = length;
 			this.Offset = offset;
@@ -23,10 +23,10 @@ namespace RentaRa.WICReader
 			this.trimZeros = true;
 		}
 
-		public Field(string fieldName, string userFielName, DataType type, byte length, ushort offset, ushort recordNumber)
+		public Field(string fieldName, string userFieldName, DataType type, byte length, ushort offset, ushort recordNumber)
 		{
 			this.FieldName = fieldName;
-			this.UserFieldName = userFielName;
+			this.UserFieldName = userFieldName;
 			this.Type = type;
 			this.Length = length;
 			this.Offset = offset;
@@ -34,10 +34,10 @@ namespace RentaRa.WICReader
 			this.trimZeros = true;
 		}
 
-		public Field(string fieldName, string userFielName, DataType type, byte length, ushort offset, bool trimZeros)
+		public Field(string fieldName, string userFieldName, DataType type, byte length, ushort offset, bool trimZeros)
 		{
 			this.FieldName = fieldName;
-			this.UserFieldName = userFielName;
+			this.UserFieldName = userFieldName;
 			this.Type = type;
 			this.Length = length;
 			this.Offset = offset;
@@ -45,10 +45,10 @@ namespace RentaRa.WICReader
 			this.trimZeros = trimZeros;
 		}
 
-		public Field(string fieldName, string userFielName, DataType type, byte length, ushort offset, ushort recordNumber, bool trimZeros)
+		public Field(string fieldName, string userFieldName, DataType type, byte length, ushort offset, ushort recordNumber, bool trimZeros)
 		{
 			this.FieldName = fieldName;
-			this.UserFieldName = userFielName;
+			this.UserFieldName = userFieldName;
 			this.Type = type;
 			this.Length = length;
 			this.Offset = offset;

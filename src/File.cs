@@ -28,30 +28,30 @@ namespace RentaRa.WICReader
 		}
 
 		public File(string fileName, ushort[] path, ushort fileId, bool masterfile, 
-			uint lenght, FileType fileType, AccessCode readAccessCode, AccessCode writeAccessCode, 
+			uint length, FileType fileType, AccessCode readAccessCode, AccessCode writeAccessCode, 
 			AccessCode updateAccessCode) : this(fileName, path, fileId, masterfile, 
-										lenght, fileType, readAccessCode, 
+										length, fileType, readAccessCode, 
 										writeAccessCode, updateAccessCode, 0)
 		{
 		}
 
 		public File(string fileName, ushort[] path, ushort fileId, bool masterfile, 
-			uint lenght, FileType fileType, AccessCode readAccessCode, AccessCode writeAccessCode, 
+			uint length, FileType fileType, AccessCode readAccessCode, AccessCode writeAccessCode, 
 			AccessCode updateAccessCode, ushort recordCount) : this(fileName, path, fileId, masterfile, 
-										lenght, fileType, readAccessCode, 
+										length, fileType, readAccessCode, 
 										writeAccessCode, updateAccessCode, recordCount, 0)
 		{
 		}
 
 		public File(string fileName, ushort[] path, ushort fileId, bool masterfile, 
-			uint lenght, FileType fileType, AccessCode readAccessCode, AccessCode writeAccessCode, 
+			uint length, FileType fileType, AccessCode readAccessCode, AccessCode writeAccessCode, 
 			AccessCode updateAccessCode, ushort recordCount, ushort recordLength)
 		{
 			FileName = fileName;
 			Path = path;
 			FileId = fileId;
 			MasterFile = masterfile;
-			Length = lenght;
+			Length = length;
 			ReadAccessCode = readAccessCode;
 			WriteAccessCode = writeAccessCode;
 			UpdateAccessCode = updateAccessCode;
@@ -139,13 +139,13 @@ namespace RentaRa.WICReader
 		{
 			byte[] defaultValues = new byte[file.Length];
 			int count = file.RecordCount/file.Records.Count;
-			int jindex = 0;
+			int recordIndex = 0;
 			for (int i = 1; i <= count; i++)
 				for (int j = 1; j <= file.Records.Count; j++)
 				{
 					foreach (Field field in file.GetFieldsOfRecord(j))
-						Array.Copy(field.EmptyValue, 0, defaultValues, field.Offset + jindex*file.RecordLength, field.Length);
-					jindex++;
+						Array.Copy(field.EmptyValue, 0, defaultValues, field.Offset + recordIndex*file.RecordLength, field.Length);
+					recordIndex++;
 				}
 
 			return defaultValues;

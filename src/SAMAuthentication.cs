@@ -222,12 +222,12 @@ namespace RentaRa.WICReader
                 throw new SCAuthenticationException(String.Format("WIC Authority is not defined. PAN ({0})", pan));
             }
             pan = pan.Substring(0, 6);
-            SAMKeySlot sams = samSlots.FirstOrDefault<SAMKeySlot>(s => pan.Equals(s.WicAuthority));
-            if (sams == null)
+            SAMKeySlot slot = samSlots.FirstOrDefault<SAMKeySlot>(s => pan.Equals(s.WicAuthority));
+            if (slot == null)
             {
                 throw new SCAuthenticationException(String.Format("WIC Authority is not defined. PAN ({0})", pan));
             }
-            return sams;
+            return slot;
         }
     }
 }

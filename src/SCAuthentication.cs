@@ -31,8 +31,8 @@ namespace RentaRa.WICReader
             byte[] pin = new byte[] { 49, 50, 51, 52, 53, 0x0, 0x0, 0x0 };
             VerifyPin(pin, true);
 
-            byte randomType;
-            randomType = useProductionKeys ? (byte)0x10 : (byte)0x0;
+            byte keySet;
+            keySet = useProductionKeys ? (byte)0x10 : (byte)0x0;
 
             byte keySlot;
             if (motherKey == MotherKey.MKSIGN)
@@ -84,18 +84,18 @@ namespace RentaRa.WICReader
                 keySlot = 0xB;
             }
 
-            byte fixData;
-            byte pa3;
+            byte keyLength;
+            byte cryptoType;
 
             if (motherKey == MotherKey.MKAUTH || motherKey == MotherKey.MKSIGN)
             {
-                fixData = 16;
-                pa3 = 1;
+                keyLength = 16;
+                cryptoType = 1;
             }
             else
             {
-                fixData = 8;
-                pa3 = 0;
+                keyLength = 8;
+                cryptoType = 0;
             }
 
             // Concat date to KDFvalue
@@ -104,7 +104,7 @@ namespace RentaRa.WICReader
             ConvertToCardDateTime(DateTime.Now).CopyTo(inputData, data.Length);
 
 
-            APDUCommand apduCommand = new APDUCommand(0x90, 0x04, pa3, (byte)(randomType | keySlot), inputData, fixData);
+            APDUCommand apduCommand = new APDUCommand(0x90, 0x04, cryptoType, (byte)(keySet | keySlot), inputData, keyLength);
             APDUResponse apduResponse = kdsCard.Transmit(apduCommand);
 
             // If SW1 is 0x61, means that Gemalto didn't had enougth time to answer. GetResponse is need.
@@ -122,17 +122,17 @@ namespace RentaRa.WICReader
                 throw new SCAuthenticationException(String.Format("GetDiversifiedKeyValue error. Error Code: 0x{0}", apduResponse.Status.ToString("X4")));
             }
 
-            byte[] pan = apduResponse.Data;
+            byte[] key = apduResponse.Data;
 
             if (motherKey == MotherKey.MKAUTH || motherKey == MotherKey.MKSIGN)
             {
-                return pan;
+                return key;
             }
             else
             {
                 byte[] ret = new byte[16];
-                pan.CopyTo(ret, 0);
-                pan.CopyTo(ret, 8);
+                key.CopyTo(ret, 0);
+                key.CopyTo(ret, 8);
                 return ret;
             }
         }
@@ -161,8 +161,8 @@ namespace RentaRa.WICReader
 
         private void SelectApp()
         {
-            byte[] tld = new byte[] { 0xA0, 0x00, 0x00, 0x02, 0x56, 0x06, 0x00, 0x01 };
-            APDUCommand apduCommand = new APDUCommand(0x00, 0xA4, 0x04, 0x00, tld, (byte)tld.Length);
+            byte[] aid = new byte[] { 0xA0, 0x00, 0x00, 0x02, 0x56, 0x06, 0x00, 0x01 };
+            APDUCommand apduCommand = new APDUCommand(0x00, 0xA4, 0x04, 0x00, aid, (byte)aid.Length);
             APDUResponse apduResponse = kdsCard.Transmit(apduCommand);
             if (apduResponse.Status != 0x9000 && apduResponse.Status != 0x6108)
             {

@@ -127,15 +127,15 @@ namespace RentaRa.WICReader
             return new byte[] { int16Bytes[1], int16Bytes[0] };
         }
 
-        public static byte[] DateStringToByteArray(DateTime referecenDate, string data)
+        public static byte[] DateStringToByteArray(DateTime referenceDate, string data)
         {
-            DateTime time = referecenDate;
+            DateTime time = referenceDate;
             DateTime time2 = DateTime.Parse(data, culture);
             TimeSpan span = (TimeSpan) (time2 - time);
             byte[] bytes = null;
             if (Math.Abs(span.Days) > 32676)
             {
-                throw new RentaRa.WICReader.WICReaderException(string.Format("Invalid Date value. Valid range between: {0} and {1}", referecenDate.AddDays(32676.0).ToString("MM/dd/yyyy", culture), referecenDate.AddDays(-32676.0).ToString("MM/dd/yyyy", culture)));
+                throw new RentaRa.WICReader.WICReaderException(string.Format("Invalid Date value. Valid range between: {0} and {1}", referenceDate.AddDays(32676.0).ToString("MM/dd/yyyy", culture), referenceDate.AddDays(-32676.0).ToString("MM/dd/yyyy", culture)));
             }
             bytes = BitConverter.GetBytes(Math.Abs(span.Days));
             byte[] result = new byte[2];

@@ -330,7 +330,7 @@ namespace RentaRa.WICReader.Tests
             FoodPackages local = new FoodPackages(reader);
             local.UncheckDataRecoveryFlag(false);
             Assert.False(local.DataRecoveryFlagChecked());
-            Assert.Equal("  ", ((FoodPackageRecordsController)local.Controller).GetDFRFlag(reader));
+            Assert.Equal("  ", ((FoodPackageRecordsController)local.Controller).GetDRFFlag(reader));
             Assert.True(new FoodPackages(reader).DataRecoveryFlagChecked());
 
             new FoodPackages(reader).UncheckDataRecoveryFlag(true);

@@ -36,8 +36,8 @@ namespace RentaRa.WICReader.APDUCommands
 
         internal APDUBaseCommand InternalAuthenticate(byte keyNumber, byte fileId, byte[] random)
         {
-            byte[] iabpRandom = new byte[] { (byte)((keyNumber << 1) & 0xFE), fileId, random[0], random[1], random[2], random[3], random[4], random[5], random[6], random[7] };
-            return new APDUBaseCommand("Internal Authenticate", new APDUCommand(0x00, 0x88, 0x00, 0x80, iabpRandom, 0x00), 0x9000);
+            byte[] data = new byte[] { (byte)((keyNumber << 1) & 0xFE), fileId, random[0], random[1], random[2], random[3], random[4], random[5], random[6], random[7] };
+            return new APDUBaseCommand("Internal Authenticate", new APDUCommand(0x00, 0x88, 0x00, 0x80, data, 0x00), 0x9000);
         }
 
         internal APDUBaseCommand Verify(byte keyNumber, byte[] secretCode)

@@ -89,7 +89,7 @@ namespace RentaRa.WICReader.Controllers
             }
         }
         
-        public ImmunizationRecordFacade GetEmptyImmnunization()
+        public ImmunizationRecordFacade GetEmptyImmunization()
         {
             foreach (ImmunizationRecordFacade r in AllImmunizationRecords)
             {

@@ -23,7 +23,7 @@ namespace RentaRa.WICReader.Controllers
         public static ImmunizationRecordsController CreateClientImmunizationController()
         {
             File file = WICData.GetFile("EFCLIENTIMMUN");
-            string[] f1 = new string[]{"PART_ID", "IMMUN_CODE1", "IMMUN_DATE1", "IMMUN_REACT1", "IMMUN_CODE2", 
+            string[] fieldsName = new string[]{"PART_ID", "IMMUN_CODE1", "IMMUN_DATE1", "IMMUN_REACT1", "IMMUN_CODE2", 
                             "IMMUN_DATE2", "IMMUN_REACT2", "IMMUN_CODE3", "IMMUN_DATE3", "IMMUN_REACT3", "IMMUN_CODE4", "IMMUN_DATE4", 
                             "IMMUN_REACT4", "IMMUN_CODE5", "IMMUN_DATE5", "IMMUN_REACT5", "IMMUN_CODE6", 
                             "IMMUN_DATE6", "IMMUN_REACT6", "IMMUN_CODE7", "IMMUN_DATE7", 
@@ -37,7 +37,7 @@ namespace RentaRa.WICReader.Controllers
                             "IMMUN_DATE18", "IMMUN_REACT18", "IMMUN_CODE19", 
                             "IMMUN_DATE19", "IMMUN_REACT19", "IMMUN_CODE20", "IMMUN_DATE20", "IMMUN_REACT20"};
 
-            string[] f2 = new string[]{"IMMUN_CODE21", "IMMUN_DATE21", "IMMUN_REACT21", "IMMUN_CODE22", 
+            string[] childFieldsName = new string[]{"IMMUN_CODE21", "IMMUN_DATE21", "IMMUN_REACT21", "IMMUN_CODE22", 
                             "IMMUN_DATE22", "IMMUN_REACT22", "IMMUN_CODE23", "IMMUN_DATE23", "IMMUN_REACT23", "IMMUN_CODE24", "IMMUN_DATE24", 
                             "IMMUN_REACT24", "IMMUN_CODE25", "IMMUN_DATE25", "IMMUN_REACT25", "IMMUN_CODE26", 
                             "IMMUN_DATE26", "IMMUN_REACT26", "IMMUN_CODE27", "IMMUN_DATE27", 
@@ -51,7 +51,7 @@ namespace RentaRa.WICReader.Controllers
                             "IMMUN_DATE38", "IMMUN_REACT38", "IMMUN_CODE39", 
                             "IMMUN_DATE39", "IMMUN_REACT39", "IMMUN_CODE40", "IMMUN_DATE40", "IMMUN_REACT40"};
 
-            return new ImmunizationRecordsController(file, f1, f2);
+            return new ImmunizationRecordsController(file, fieldsName, childFieldsName);
         }
 
         public static FoodPackageRecordsController CreateFoodPackageController()

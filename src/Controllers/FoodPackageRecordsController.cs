@@ -14,7 +14,7 @@ namespace RentaRa.WICReader.Controllers
             return record;
         }
 
-        public string GetDFRFlag(WicReader wicReader)
+        public string GetDRFFlag(WicReader wicReader)
         {
             string fieldValue;
             if (((FoodPackageRecordController)this.GetRecord(5)).DRFlagModified()

@@ -4,16 +4,16 @@ namespace RentaRa.WICReader.Controllers
 {
 	internal class ImmunizationRecordsController : RecordsController
 	{		
-		public ImmunizationRecordsController(File wicFile, string[] fieldsName1, string[] fieldsName2):base(wicFile)
+		public ImmunizationRecordsController(File wicFile, string[] fieldsName, string[] childFieldsName):base(wicFile)
 		{						
 			this.records = new ArrayList(wicFile.RecordCount);
 			for (int recordNumber = 0; recordNumber < wicFile.RecordCount; recordNumber++)
 				if (recordNumber % 2 == 0)
 				{
-                    this.records.Add(CreateRecordController(new Record(this.File, recordNumber + 1, fieldsName1.Length, fieldsName1)));
+                    this.records.Add(CreateRecordController(new Record(this.File, recordNumber + 1, fieldsName.Length, fieldsName)));
 				}
 				else
-                    this.records.Add(CreateRecordController(new Record(this.File, recordNumber + 1, fieldsName2.Length, fieldsName2)));
+                    this.records.Add(CreateRecordController(new Record(this.File, recordNumber + 1, childFieldsName.Length, childFieldsName)));
 			foreach (ClientImmunizationRecordController record in this.records)
 				if (record.RecordNumber % 2 != 0)
 					record.childRecordController = (ClientImmunizationRecordController) this.records[record.RecordNumber];

@@ -114,7 +114,7 @@ namespace RentaRa.WICReader.Controllers
             }
         }
 
-        private void AuditChanges(WicReader eader)
+        private void AuditChanges(WicReader reader)
         {
         }
 

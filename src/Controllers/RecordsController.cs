@@ -168,8 +168,8 @@ namespace RentaRa.WICReader.Controllers
 
         protected void SendRecordsReadEvent()
         {
-            if (this.RecodsReadEvent != null)
-                this.RecodsReadEvent();
+            if (this.RecordsReadEvent != null)
+                this.RecordsReadEvent();
         }
 
         protected void SendRecordsUpdateEvent()
@@ -203,7 +203,7 @@ namespace RentaRa.WICReader.Controllers
         public event RecordUnlockedEventHandler RecordUnlockedEvent;
         
         public delegate void RecordsReadEventHandler();
-        public event RecordsReadEventHandler RecodsReadEvent;
+        public event RecordsReadEventHandler RecordsReadEvent;
 
         public delegate void RecordUpdatedEventHandler();
         public event RecordUpdatedEventHandler RecordsUpdatedEvent;

@@ -29,7 +29,7 @@ namespace RentaRa.WICReader.WICFiles
 
         public bool DataRecoveryFlagChecked()
         {
-            return ((FoodPackageRecordsController)Controller).GetDFRFlag(WICReader) == "FF";
+            return ((FoodPackageRecordsController)Controller).GetDRFFlag(WICReader) == "FF";
         }
 
         public override IEnumerator<FoodPackagesRecord> GetEnumerator()
