@@ -1,8 +1,5 @@
 namespace RentaRa.WICReader
 {
-    using System;
-    using System.Runtime.CompilerServices;
-
     internal enum DataType
     {
         BCD,

@@ -1,7 +1,5 @@
 namespace RentaRa.WICReader
 {
-    using System.Runtime.CompilerServices;
-
     internal enum FileType
     {
         Master,

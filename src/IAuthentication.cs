@@ -5,6 +5,6 @@ namespace RentaRa.WICReader
         void Initialize();
         void Terminate();
 
-        byte[] GetDiversifiedKeyValue(byte[] PAN, RentaRa.WICReader.MotherKey motherKey, byte[] data);
+        byte[] GetDiversifiedKeyValue(byte[] PAN, MotherKey motherKey, byte[] data);
     }
 }

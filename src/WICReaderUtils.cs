@@ -9,9 +9,9 @@ namespace RentaRa.WICReader
     {
         private static CultureInfo culture = CultureInfo.CreateSpecificCulture("en-US");
 
-        public static string ConvertToString(byte[] data, RentaRa.WICReader.Field field, DateTime referenceDate)
+        public static string ConvertToString(byte[] data, Field field, DateTime referenceDate)
         {
-            if (field.Type == RentaRa.WICReader.DataType.BCD)
+            if (field.Type == DataType.BCD)
             {
                 StringBuilder builder = new StringBuilder();
                 foreach (byte value in data)
@@ -34,22 +34,22 @@ namespace RentaRa.WICReader
                             {
                                 break;
                             }
-                            zeroCount = (short) (zeroCount + 1);
+                            zeroCount++;
                         }
                         return builder.Remove(0, zeroCount).ToString();
                     }
-                    return builder.ToString().TrimStart(new char[0]).TrimEnd(new char[0]);
+                    return builder.ToString().Trim();
                 }
                 catch (Exception)
                 {
                     return string.Empty;
                 }
             }
-            if (field.Type == RentaRa.WICReader.DataType.Character)
+            if (field.Type == DataType.Character)
             {
-                return Encoding.ASCII.GetString(data).TrimStart(new char[0]).TrimEnd(new char[0]);
+                return Encoding.ASCII.GetString(data).Trim();
             }
-            if (field.Type == RentaRa.WICReader.DataType.Date)
+            if (field.Type == DataType.Date)
             {
                 int days = 0;
                 int sign = 1;
@@ -64,11 +64,9 @@ namespace RentaRa.WICReader
                 days |= data[0] & 0xff;
                 days = days << 8;
                 days |= data[1] & 0xff;
-                DateTime time = referenceDate;
-                time = time.AddDays((double) (days * sign));
-                return time.ToString("MM/dd/yyyy", culture);
+                return referenceDate.AddDays(days * sign).ToString("MM/dd/yyyy", culture);
             }
-            if (field.Type == RentaRa.WICReader.DataType.Byte)
+            if (field.Type == DataType.Byte)
             {
                 ushort byteValue = data[0];
                 if (byteValue == 0)
@@ -77,32 +75,32 @@ namespace RentaRa.WICReader
                 }
                 return Convert.ToString(byteValue);
             }
-            if (field.Type != RentaRa.WICReader.DataType.Int16)
+            if (field.Type != DataType.Int16)
             {
-                throw new RentaRa.WICReader.WICReaderException("Data Type Not implemented yet");
+                throw new WICReaderException("Data Type Not implemented yet");
             }
             Array.Reverse(data);
             return Convert.ToString((ushort) ((data[1] << 8) | data[0]));
         }
 
-        public static byte[] ConvertToByteArray(string data, RentaRa.WICReader.Field field, DateTime referenceDate)
+        public static byte[] ConvertToByteArray(string data, Field field, DateTime referenceDate)
         {
             if (data == null)
             {
                 data = string.Empty;
             }
-            if (field.Type == RentaRa.WICReader.DataType.BCD)
+            if (field.Type == DataType.BCD)
             {
-                data = data.TrimStart(new char[0]).TrimEnd(new char[0]);
+                data = data.Trim();
                 data = data.PadLeft(field.Length * 2, '0');
                 return StringToBCD(data);
             }
-            if (field.Type == RentaRa.WICReader.DataType.Character)
+            if (field.Type == DataType.Character)
             {
                 data = data.PadLeft(field.Length);
                 return new ASCIIEncoding().GetBytes(data);
             }
-            if (field.Type == RentaRa.WICReader.DataType.Date)
+            if (field.Type == DataType.Date)
             {
                 if (data.Equals(string.Empty))
                 {
@@ -110,18 +108,17 @@ namespace RentaRa.WICReader
                 }
                 return DateStringToByteArray(referenceDate, data);
             }
-            if (field.Type == RentaRa.WICReader.DataType.Byte)
+            if (field.Type == DataType.Byte)
             {
                 if (data.Length == 0)
                 {
-                    byte[] buffer = new byte[1];
-                    return buffer;
+                    return new byte[1];
                 }
                 return new byte[] { BitConverter.GetBytes(Convert.ToInt16(data))[0] };
             }
-            if (field.Type != RentaRa.WICReader.DataType.Int16)
+            if (field.Type != DataType.Int16)
             {
-                throw new RentaRa.WICReader.WICReaderException("Data Type Not implemented yet");
+                throw new WICReaderException("Data Type Not implemented yet");
             }
             byte[] int16Bytes = BitConverter.GetBytes(Convert.ToInt16(data));
             return new byte[] { int16Bytes[1], int16Bytes[0] };
@@ -129,15 +126,12 @@ namespace RentaRa.WICReader
 
         public static byte[] DateStringToByteArray(DateTime referenceDate, string data)
         {
-            DateTime time = referenceDate;
-            DateTime time2 = DateTime.Parse(data, culture);
-            TimeSpan span = (TimeSpan) (time2 - time);
-            byte[] bytes = null;
+            TimeSpan span = DateTime.Parse(data, culture) - referenceDate;
             if (Math.Abs(span.Days) > 32676)
             {
-                throw new RentaRa.WICReader.WICReaderException(string.Format("Invalid Date value. Valid range between: {0} and {1}", referenceDate.AddDays(32676.0).ToString("MM/dd/yyyy", culture), referenceDate.AddDays(-32676.0).ToString("MM/dd/yyyy", culture)));
+                throw new WICReaderException(string.Format("Invalid Date value. Valid range between: {0} and {1}", referenceDate.AddDays(32676.0).ToString("MM/dd/yyyy", culture), referenceDate.AddDays(-32676.0).ToString("MM/dd/yyyy", culture)));
             }
-            bytes = BitConverter.GetBytes(Math.Abs(span.Days));
+            byte[] bytes = BitConverter.GetBytes(Math.Abs(span.Days));
             byte[] result = new byte[2];
             result[0] = bytes[1];
             result[1] = bytes[0];
@@ -152,16 +146,16 @@ namespace RentaRa.WICReader
         {
             int weight = 2;
             int sum = 0;
-            if ((PAN == null) || (PAN.Length < 0x14))
+            if ((PAN == null) || (PAN.Length < 20))
             {
                 return -1;
             }
-            string digits = PAN.Substring(1, 0x13);
-            if (digits.Length != 0x13)
+            string digits = PAN.Substring(1, 19);
+            if (digits.Length != 19)
             {
                 return -1;
             }
-            for (int i = 0x12; i >= 0; i--)
+            for (int i = 18; i >= 0; i--)
             {
                 int digit = Convert.ToInt32(digits.Substring(i, 1));
                 weight = (weight % 2) + 1;
@@ -183,7 +177,7 @@ namespace RentaRa.WICReader
             {
                 try
                 {
-                    buffer[i / 2] = Convert.ToByte(hexString.Substring(i, 2), 0x10);
+                    buffer[i / 2] = Convert.ToByte(hexString.Substring(i, 2), 16);
                 }
                 catch
                 {
@@ -195,7 +189,6 @@ namespace RentaRa.WICReader
 
         public static byte[] StringToBCD(string data)
         {
-            int position;
             int length = (data.Length / 2) + (data.Length % 2);
             int index = 0;
             byte[] buffer = new byte[length];
@@ -205,7 +198,7 @@ namespace RentaRa.WICReader
                 char ch = chars[i];
                 if ((index % 2) == 1)
                 {
-                    buffer[index / 2] = BitConverter.GetBytes((int) (buffer[index / 2] << 4))[0];
+                    buffer[index / 2] = BitConverter.GetBytes(buffer[index / 2] << 4)[0];
                 }
                 else
                 {
@@ -253,12 +246,12 @@ namespace RentaRa.WICReader
             }
             if ((index % 2) == 1)
             {
-                for (position = length - 1; position >= 0; position--)
+                for (int position = length - 1; position >= 0; position--)
                 {
                     if (position > 0)
                     {
-                        buffer[position] = (byte) (buffer[position] ^ BitConverter.GetBytes((int) (buffer[position - 1] << 4))[0]);
-                        buffer[position - 1] = BitConverter.GetBytes((int) (buffer[position - 1] >> 4))[0];
+                        buffer[position] = (byte) (buffer[position] ^ BitConverter.GetBytes(buffer[position - 1] << 4)[0]);
+                        buffer[position - 1] = BitConverter.GetBytes(buffer[position - 1] >> 4)[0];
                     }
                 }
             }
@@ -269,8 +262,8 @@ namespace RentaRa.WICReader
         {
             byte[] rightKey = new byte[] { key[8], key[9], key[10], key[11], key[12], key[13], key[14], key[15] };
             byte[] leftKey = new byte[] { key[0], key[1], key[2], key[3], key[4], key[5], key[6], key[7] };
-            byte[] rightResult = new byte[0x10];
-            byte[] leftResult = new byte[0x10];
+            byte[] rightResult = new byte[16];
+            byte[] leftResult = new byte[16];
             DESCryptoServiceProvider rightDes = new DESCryptoServiceProvider {
                 Mode = CipherMode.ECB,
                 Key = rightKey
@@ -280,11 +273,11 @@ namespace RentaRa.WICReader
                 Key = leftKey
             };
             rightDes.CreateEncryptor().TransformBlock(data, 0, 8, rightResult, 0);
-            leftDes.CreateDecryptor().TransformBlock(rightResult, 0, 0x10, rightResult, 0);
-            rightDes.CreateEncryptor().TransformBlock(rightResult, 0, 0x10, rightResult, 0);
+            leftDes.CreateDecryptor().TransformBlock(rightResult, 0, 16, rightResult, 0);
+            rightDes.CreateEncryptor().TransformBlock(rightResult, 0, 16, rightResult, 0);
             leftDes.CreateEncryptor().TransformBlock(data, 0, 8, leftResult, 0);
-            rightDes.CreateDecryptor().TransformBlock(leftResult, 0, 0x10, leftResult, 0);
-            leftDes.CreateEncryptor().TransformBlock(leftResult, 0, 0x10, leftResult, 0);
+            rightDes.CreateDecryptor().TransformBlock(leftResult, 0, 16, leftResult, 0);
+            leftDes.CreateEncryptor().TransformBlock(leftResult, 0, 16, leftResult, 0);
             return new byte[] { leftResult[0], leftResult[1], leftResult[2], leftResult[3], leftResult[4], leftResult[5], leftResult[6], leftResult[7], rightResult[0], rightResult[1], rightResult[2], rightResult[3], rightResult[4], rightResult[5], rightResult[6], rightResult[7] };
         }
     }
