@@ -20,7 +20,7 @@ namespace RentaRa.WICReader
             {
                 throw new ArgumentException("Timeout must by greater than zero.");
             }
-            if (!string.IsNullOrEmpty(message) && (message.Length > 0x10))
+            if (!string.IsNullOrEmpty(message) && (message.Length > 16))
             {
                 throw new ArgumentException("Message should be up to 16 char length.");
             }
@@ -54,8 +54,8 @@ namespace RentaRa.WICReader
             command[offset++] = messageLength;
             if (messageLength > 0)
             {
-                Array.Copy(Encoding.ASCII.GetBytes(message), 0, command, (int) offset, (int) messageLength);
-                offset = (byte) (offset + messageLength);
+                Array.Copy(Encoding.ASCII.GetBytes(message), 0, command, offset, messageLength);
+                offset += messageLength;
             }
             command[offset++] = 0x80;
             command[offset++] = 1;
@@ -90,11 +90,11 @@ namespace RentaRa.WICReader
             {
                 throw new ArgumentException("Card Terminal protocol not supported for this operation. CTApi_CardTerminal instance expected.");
             }
-            if (!string.IsNullOrEmpty(message) && (message.Length > 0x10))
+            if (!string.IsNullOrEmpty(message) && (message.Length > 16))
             {
                 throw new ArgumentException("Message should be up to 16 char length.");
             }
-            if (!string.IsNullOrEmpty(repeatmessage) && (repeatmessage.Length > 0x10))
+            if (!string.IsNullOrEmpty(repeatmessage) && (repeatmessage.Length > 16))
             {
                 throw new ArgumentException("Message should be up to 16 char length.");
             }
@@ -111,7 +111,7 @@ namespace RentaRa.WICReader
             byte messagesLength = (byte) (messageLength + repeatLength);
             if (messagesLength > 0)
             {
-                messagesLength = (byte) (messagesLength + 13);
+                messagesLength += 13;
             }
             if (messagesLength > 0)
             {
@@ -128,11 +128,10 @@ namespace RentaRa.WICReader
                 }
             }
             wicReader.SelectFile(FILEID.MF);
-            byte[] diversifiedKey = null;
-            byte[] pinKey = null;
+            byte[] pinKey;
             try
             {
-                diversifiedKey = wicReader.Authenticator.GetDiversifiedKeyValue(wicReader.PAN, MotherKey.MKCARDSC1, wicReader.CSN);
+                byte[] diversifiedKey = wicReader.Authenticator.GetDiversifiedKeyValue(wicReader.PAN, MotherKey.MKCARDSC1, wicReader.CSN);
                 pinKey = new byte[] { (byte) (((diversifiedKey[0] << 4) & 240) + (diversifiedKey[1] & 15)), (byte) (((diversifiedKey[2] << 4) & 240) + (diversifiedKey[3] & 15)), (byte) (((diversifiedKey[4] << 4) & 240) + (diversifiedKey[5] & 15)), (byte) (((diversifiedKey[6] << 4) & 240) + (diversifiedKey[7] & 15)) };
             }
             catch (Exception exception)
@@ -154,11 +153,11 @@ namespace RentaRa.WICReader
                 command[index++] = 0x31;
                 command[index++] = 0x50;
                 command[index++] = messageLength;
-                Array.Copy(Encoding.ASCII.GetBytes(message), 0, command, index, (int) messageLength);
+                Array.Copy(Encoding.ASCII.GetBytes(message), 0, command, index, messageLength);
                 index += messageLength;
                 command[index++] = 0x50;
                 command[index++] = repeatLength;
-                Array.Copy(Encoding.ASCII.GetBytes(repeatmessage), 0, command, index, (int) repeatLength);
+                Array.Copy(Encoding.ASCII.GetBytes(repeatmessage), 0, command, index, repeatLength);
                 index += repeatLength;
             }
             command[index++] = 0x83;
@@ -218,11 +217,10 @@ namespace RentaRa.WICReader
                 throw new ArgumentException("Card Terminal protocol not supported for this operation. CTApi_CardTerminal instance expected.");
             }
             wicReader.SelectFile(FILEID.MF);
-            byte[] diversifiedKey = null;
-            byte[] pinKey = null;
+            byte[] pinKey;
             try
             {
-                diversifiedKey = wicReader.Authenticator.GetDiversifiedKeyValue(wicReader.PAN, MotherKey.MKCARDSC1, wicReader.CSN);
+                byte[] diversifiedKey = wicReader.Authenticator.GetDiversifiedKeyValue(wicReader.PAN, MotherKey.MKCARDSC1, wicReader.CSN);
                 pinKey = new byte[] { (byte) (((diversifiedKey[0] << 4) & 240) + (diversifiedKey[1] & 15)), (byte) (((diversifiedKey[2] << 4) & 240) + (diversifiedKey[3] & 15)), (byte) (((diversifiedKey[4] << 4) & 240) + (diversifiedKey[5] & 15)), (byte) (((diversifiedKey[6] << 4) & 240) + (diversifiedKey[7] & 15)) };
             }
             catch (Exception exception)
@@ -242,7 +240,7 @@ namespace RentaRa.WICReader
             command[index++] = 0x31;
             command[index++] = 0x50;
             command[index++] = 1;
-            command[index++] = 50;
+            command[index++] = 0x32;
             command[index++] = 0x50;
             command[index++] = 1;
             command[index++] = 0x33;

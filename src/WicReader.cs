@@ -39,9 +39,9 @@ namespace RentaRa.WICReader
 
         private String majorVersion = null;
 
-        private System.Collections.ArrayList readAccess = new System.Collections.ArrayList();
+        private ArrayList readAccess = new ArrayList();
 
-        private System.Collections.ArrayList updateAccess = new System.Collections.ArrayList();
+        private ArrayList updateAccess = new ArrayList();
 
         public WicReader(ICard card)
         {
@@ -130,8 +130,6 @@ namespace RentaRa.WICReader
                 majorVersion = null;
                 selectedMFDF = null;
                 selectedEF = null;
-                readAccess.Clear();
-                updateAccess.Clear();
                 readAccess.Clear();
                 updateAccess.Clear();
                 if(auth != null) {
@@ -383,7 +381,7 @@ namespace RentaRa.WICReader
             try
             {                
             	SelectFile(FILEID.MF);
-            	SelectFile((FILEID)0x3F02);
+            	SelectFile(FILEID.EFCARDSC);
             	byte[] appData = GetApplicationData();
                 byte counter = 0;
                 foreach(bool bit in new BitArray(new byte[]{appData[1]}))
@@ -1134,15 +1132,14 @@ namespace RentaRa.WICReader
         {
             if (SelectedEF != null)
             {
-                UInt16 tempFileId = (UInt16) SelectedEF.FileId;
-                if (tempFileId.Equals((UInt16) file.FileId))
+                if (SelectedEF.FileId.Equals(file.FileId))
                 {
                     return;
                 }
             }
             if (SelectedMFDF != null)
             {
-                if (SelectedMFDF.FileId.Equals((UInt16) file.FileId))
+                if (SelectedMFDF.FileId.Equals(file.FileId))
                 {
                     return;
                 }
@@ -1150,7 +1147,7 @@ namespace RentaRa.WICReader
             UInt16[] path = file.Path;
             if (path.Length > 0 && SelectedMFDF != null)
             {
-                if (!path[path.Length-1].Equals((UInt16) SelectedMFDF.FileId))
+                if (!path[path.Length-1].Equals(SelectedMFDF.FileId))
                 {
                     foreach( UInt16 fileId in file.Path){
                         if (WICData.GetFile(fileId).MasterFile)
@@ -1180,11 +1177,11 @@ namespace RentaRa.WICReader
 
             if (file.MasterFile)
             {
-                SelectMFDF( (UInt16) file.FileId);
+                SelectMFDF(file.FileId);
             }
             else
             {
-                SelectEF((UInt16)file.FileId);
+                SelectEF(file.FileId);
             }
             return;
         }
@@ -1215,10 +1212,8 @@ namespace RentaRa.WICReader
             	logger.Debug("AccessForRead +");
             	logger.Debug(string.Format("File: {0}", file.FileId.ToString("X2")));
             }
-            AccessCode tempAuxAC1 = file.ReadAccessCode;
-            AccessCode tempAuxAC2 = file.ReadAccessCode;
-            if (tempAuxAC1.ToString() == "OPEN" ||
-                tempAuxAC2.ToString() == "NONE")
+            if (file.ReadAccessCode.ToString() == "OPEN" ||
+                file.ReadAccessCode.ToString() == "NONE")
             {
                 return;
             }
@@ -1226,7 +1221,7 @@ namespace RentaRa.WICReader
             byte[] diversifiedKey = GetDiversifiedKeyValue(file.ReadAccessCode.MK, CSN);
             byte[] keyValue = new byte[SECRET_CODE_LEN];
             Array.Copy(diversifiedKey, keyValue, SECRET_CODE_LEN);
-            ExecuteCommand(wicCommandsProvider.Verify((byte)file.ReadAccessCode.Code, keyValue));
+            ExecuteCommand(wicCommandsProvider.Verify(file.ReadAccessCode.Code, keyValue));
             readAccess.Add(file.FileName);
             if(logger.IsDebugEnabled){
             	logger.Debug("AccessForRead -");
@@ -1243,10 +1238,8 @@ namespace RentaRa.WICReader
             	logger.Debug("AccessForUpdate +");
             	logger.Debug(string.Format("File: {0}", file.FileId.ToString("X2")));
             }
-            AccessCode tempAuxAC1 = file.UpdateAccessCode;
-            AccessCode tempAuxAC2 = file.UpdateAccessCode;
-            if (tempAuxAC1.ToString() == "OPEN" ||
-                tempAuxAC2.ToString() == "NONE")
+            if (file.UpdateAccessCode.ToString() == "OPEN" ||
+                file.UpdateAccessCode.ToString() == "NONE")
             {
                 return;
             }

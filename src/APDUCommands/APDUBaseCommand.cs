@@ -33,12 +33,12 @@ namespace RentaRa.WICReader.APDUCommands
                 logger.Debug("ExecuteOn +");
                 logger.Debug(apduCommand.ToString());
             }
-            apduResponse = (APDUResponse)wicReader.Card.Transmit(apduCommand);
+            apduResponse = wicReader.Card.Transmit(apduCommand);
             if (logger.IsDebugEnabled)
                 logger.Debug(apduResponse.ToString());
             if (apduResponse.SW1 == 0x61)
             {
-                apduResponse = (APDUResponse)wicReader.Card.Transmit(this.GetResponseCommand(apduResponse.SW2));
+                apduResponse = wicReader.Card.Transmit(this.GetResponseCommand(apduResponse.SW2));
                 logger.Debug(String.Format("GetResponse: {0}", apduResponse));
             }
 			try

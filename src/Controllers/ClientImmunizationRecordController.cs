@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using RentaRa.WICKeys;
 using System.Collections;
 
 namespace RentaRa.WICReader.Controllers

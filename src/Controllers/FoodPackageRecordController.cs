@@ -36,7 +36,7 @@ namespace RentaRa.WICReader.Controllers
                     return this.items;
                 for (int i = 1; i <= capacity; i++)
                 {
-                    this.items.Add(new FoodPackageItemFacade(this, (short) i));
+                    this.items.Add(new FoodPackageItemFacade(this, i));
                 }
                 return this.items;
             }

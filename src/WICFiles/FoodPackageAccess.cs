@@ -16,7 +16,7 @@ namespace RentaRa.WICReader.WICFiles
         {
             AuthorizationDate = WICReader.ReferenceDate;
             GrocerStatusDate = WICReader.ReferenceDate;
-            GrocerStatusReason = (UInt16)0;
+            GrocerStatusReason = 0;
             HotCardDate = WICReader.ReferenceDate;
             HotCardReason = string.Empty;
         }

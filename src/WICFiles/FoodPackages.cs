@@ -57,7 +57,7 @@ namespace RentaRa.WICReader.WICFiles
                 {
                     benefit.CategoryCode = string.Empty;
                     benefit.SubcategoryCode = string.Empty;
-                    benefit.Units = (decimal)0;
+                    benefit.Units = 0;
                 }
             }
         }

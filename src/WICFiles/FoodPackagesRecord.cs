@@ -80,8 +80,6 @@ namespace RentaRa.WICReader.WICFiles
             }
             set
             {
-                string raw = RawValue.PadRight(10, '0');
-
                 record.SetFieldValue(FieldName, Convert.ToUInt64(
                     string.Format("{0}{1}", Code, value),
                     WICFile.Culture));
