@@ -31,25 +31,31 @@ namespace RentaRa.WICReader
             byte[] tmp2 = new byte[16];
 
 
-            System.Security.Cryptography.DESCryptoServiceProvider des1 = new System.Security.Cryptography.DESCryptoServiceProvider();
+            using System.Security.Cryptography.DESCryptoServiceProvider des1 = new System.Security.Cryptography.DESCryptoServiceProvider();
             des1.Mode = System.Security.Cryptography.CipherMode.ECB;
             des1.Key = k1;
 
-            System.Security.Cryptography.DESCryptoServiceProvider des2 = new System.Security.Cryptography.DESCryptoServiceProvider();
+            using System.Security.Cryptography.DESCryptoServiceProvider des2 = new System.Security.Cryptography.DESCryptoServiceProvider();
             des2.Mode = System.Security.Cryptography.CipherMode.ECB;
             des2.Key = k2;
 
 
             // Message
-            des1.CreateEncryptor().TransformBlock(data, 0, 8, tmp1, 0);
-            des2.CreateDecryptor().TransformBlock(tmp1, 0, 16, tmp1, 0);
-            des1.CreateEncryptor().TransformBlock(tmp1, 0, 16, tmp1, 0);
+            using (ICryptoTransform transform = des1.CreateEncryptor())
+                transform.TransformBlock(data, 0, 8, tmp1, 0);
+            using (ICryptoTransform transform = des2.CreateDecryptor())
+                transform.TransformBlock(tmp1, 0, 16, tmp1, 0);
+            using (ICryptoTransform transform = des1.CreateEncryptor())
+                transform.TransformBlock(tmp1, 0, 16, tmp1, 0);
 
 
             // Mac
-            des2.CreateEncryptor().TransformBlock(data, 0, 8, tmp2, 0);
-            des1.CreateDecryptor().TransformBlock(tmp2, 0, 16, tmp2, 0);
-            des2.CreateEncryptor().TransformBlock(tmp2, 0, 16, tmp2, 0);
+            using (ICryptoTransform transform = des2.CreateEncryptor())
+                transform.TransformBlock(data, 0, 8, tmp2, 0);
+            using (ICryptoTransform transform = des1.CreateDecryptor())
+                transform.TransformBlock(tmp2, 0, 16, tmp2, 0);
+            using (ICryptoTransform transform = des2.CreateEncryptor())
+                transform.TransformBlock(tmp2, 0, 16, tmp2, 0);
 
             return new byte[] { tmp2[0], tmp2[1], tmp2[2], tmp2[3], tmp2[4], tmp2[5], tmp2[6], tmp2[7], 
                                     tmp1[0], tmp1[1], tmp1[2], tmp1[3], tmp1[4], tmp1[5], tmp1[6], tmp1[7] };

@@ -69,6 +69,8 @@ namespace RentaRa.WICReader
             CommandResult loginResult = _client.Login(_user, _password);
             if (loginResult.Success == false)
             {
+                _client.Disconnect();
+                _client = null;
                 throw new Exception("Authentication Error: " + loginResult.ErrorMessage);
             }
         }

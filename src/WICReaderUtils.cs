@@ -264,20 +264,26 @@ namespace RentaRa.WICReader
             byte[] leftKey = new byte[] { key[0], key[1], key[2], key[3], key[4], key[5], key[6], key[7] };
             byte[] rightResult = new byte[16];
             byte[] leftResult = new byte[16];
-            DESCryptoServiceProvider rightDes = new DESCryptoServiceProvider {
+            using DESCryptoServiceProvider rightDes = new DESCryptoServiceProvider {
                 Mode = CipherMode.ECB,
                 Key = rightKey
             };
-            DESCryptoServiceProvider leftDes = new DESCryptoServiceProvider {
+            using DESCryptoServiceProvider leftDes = new DESCryptoServiceProvider {
                 Mode = CipherMode.ECB,
                 Key = leftKey
             };
-            rightDes.CreateEncryptor().TransformBlock(data, 0, 8, rightResult, 0);
-            leftDes.CreateDecryptor().TransformBlock(rightResult, 0, 16, rightResult, 0);
-            rightDes.CreateEncryptor().TransformBlock(rightResult, 0, 16, rightResult, 0);
-            leftDes.CreateEncryptor().TransformBlock(data, 0, 8, leftResult, 0);
-            rightDes.CreateDecryptor().TransformBlock(leftResult, 0, 16, leftResult, 0);
-            leftDes.CreateEncryptor().TransformBlock(leftResult, 0, 16, leftResult, 0);
+            using (ICryptoTransform transform = rightDes.CreateEncryptor())
+                transform.TransformBlock(data, 0, 8, rightResult, 0);
+            using (ICryptoTransform transform = leftDes.CreateDecryptor())
+                transform.TransformBlock(rightResult, 0, 16, rightResult, 0);
+            using (ICryptoTransform transform = rightDes.CreateEncryptor())
+                transform.TransformBlock(rightResult, 0, 16, rightResult, 0);
+            using (ICryptoTransform transform = leftDes.CreateEncryptor())
+                transform.TransformBlock(data, 0, 8, leftResult, 0);
+            using (ICryptoTransform transform = rightDes.CreateDecryptor())
+                transform.TransformBlock(leftResult, 0, 16, leftResult, 0);
+            using (ICryptoTransform transform = leftDes.CreateEncryptor())
+                transform.TransformBlock(leftResult, 0, 16, leftResult, 0);
             return new byte[] { leftResult[0], leftResult[1], leftResult[2], leftResult[3], leftResult[4], leftResult[5], leftResult[6], leftResult[7], rightResult[0], rightResult[1], rightResult[2], rightResult[3], rightResult[4], rightResult[5], rightResult[6], rightResult[7] };
         }
     }

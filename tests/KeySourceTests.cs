@@ -75,8 +75,11 @@ namespace RentaRa.WICReader.Tests
                 AssertKeysWork(reader);
                 reader.CloseSession(true);
 
-                Assert.Throws<WICReaderException>(
-                    () => NewReader().OpenSession(new RemoteAuthentication("localhost", server.Port, "clerk", "wrong")));
+                RemoteAuthentication refused = new RemoteAuthentication("localhost", server.Port, "clerk", "wrong");
+                Assert.Throws<WICReaderException>(() => NewReader().OpenSession(refused));
+                Exception retried = Assert.Throws<Exception>(
+                    () => refused.GetDiversifiedKeyValue(new byte[10], MotherKey.MKAUTH, new byte[8]));
+                Assert.StartsWith("Authentication Error", retried.Message);
             }
         }
 

@@ -284,6 +284,7 @@ namespace RentaRa.WICReader.Tests
             benefits[39].Units = 999.99m;
             Assert.Throws<WICInvalidValueException>(() => benefits[1].Units = 1000m);
             Assert.Throws<WICInvalidValueException>(() => benefits[1].Units = -1m);
+            Assert.Throws<WICInvalidValueException>(() => benefits[1].Units = 1.234m);
             package.Update();
 
             FoodPackagesRecord read = new FoodPackages(reader).ElementAt(1);
@@ -316,6 +317,29 @@ namespace RentaRa.WICReader.Tests
 
             Assert.Equal(new[] { "0300200100", "1912099999" },
                 package.FoodPackageItems.Cast<FoodPackageItemFacade>().Select(item => item.ItemValue));
+        }
+
+        [Fact]
+        public void FoodPackageQuantitiesKeepTheCardsFormUnderACommaCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                FoodPackageRecordController package =
+                    (FoodPackageRecordController)ControllersFactory.CreateFoodPackageController().GetRecord(1);
+                package.AddItem("0200100350");
+                Assert.Equal(3.5f, package.GetItem(1).QtyNumber);
+                Assert.Equal(3.5m, package.GetQuantity("02", "001"));
+
+                package.DecreaseQuantity(1.25m, "02", "001");
+
+                Assert.Equal("0200100225", package.GetItem(1).ItemValue);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

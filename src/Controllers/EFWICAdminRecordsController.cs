@@ -29,6 +29,11 @@ namespace RentaRa.WICReader.Controllers
             return fieldsModified.Count > 0;
         }
 
+        public override bool FieldModified(string fieldName)
+        {
+            return fieldsModified.ContainsKey(fieldName);
+        }
+
         protected override void DoRead(WicReader wicReader)
         {
             foreach (Record r in records)

@@ -129,7 +129,7 @@ namespace RentaRa.WICReader.Controllers
             }
         }
         
-        public bool FieldModified(string fieldName)
+        public override bool FieldModified(string fieldName)
         {
             return fieldsModified.ContainsKey(fieldName);
         }

@@ -68,7 +68,7 @@ namespace RentaRa.WICReader.Controllers
                     value = value.PadLeft(10, '0');
                 double qty = Convert.ToInt32(value.Substring(5));
                 qty = qty / 100;
-                string qtyD = qty.ToString("F");
+                string qtyD = qty.ToString("F", WICFiles.WICFile.Culture);
                 string wholePart = qtyD.Substring(0, qtyD.IndexOf('.')).Trim();
                 wholePart = wholePart.PadLeft(3, '0');
                 string decimalPart = qtyD.Substring(qtyD.IndexOf('.') + 1).Trim();
@@ -79,7 +79,7 @@ namespace RentaRa.WICReader.Controllers
 
         public float QtyNumber
         {
-            get { return float.Parse(Qty); }
+            get { return float.Parse(Qty, WICFiles.WICFile.Culture); }
         }
 
         public void SetItem(string value)

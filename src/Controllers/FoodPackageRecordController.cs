@@ -81,7 +81,7 @@ namespace RentaRa.WICReader.Controllers
                     AllFoodPackageItems)
                     if (!item.IsEmpty && item.ItemCode.Substring(0,2).Equals(categoryCode)  
                         && item.ItemCode.Substring(2,3).Equals(subcategoryCode))
-                        rs += decimal.Parse(item.Qty);                      
+                        rs += decimal.Parse(item.Qty, WICFiles.WICFile.Culture);                      
                 return rs;
         }
 
@@ -107,10 +107,10 @@ namespace RentaRa.WICReader.Controllers
                 if (!item.IsEmpty && item.ItemCode.Substring(0,2).Equals(categoryCode)  
                     && item.ItemCode.Substring(2,3).Equals(subcategoryCode))
                 {
-                    decimal iqty = decimal.Parse(item.Qty);
+                    decimal iqty = decimal.Parse(item.Qty, WICFiles.WICFile.Culture);
                     if (iqty >= quantity)
                     {
-                        item.SetItem(string.Format("{0}{1}",item.ItemCode, (iqty - quantity).ToString("000.00").Replace(".","")));
+                        item.SetItem(string.Format("{0}{1}",item.ItemCode, (iqty - quantity).ToString("000.00", WICFiles.WICFile.Culture).Replace(".","")));
                         return;
                     }
                     else 

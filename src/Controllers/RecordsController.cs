@@ -55,6 +55,14 @@ namespace RentaRa.WICReader.Controllers
 			return false;
 		}
 
+		public override bool FieldModified(string fieldName)
+		{
+			foreach(RecordController record in this.records)
+				if (record.FieldModified(fieldName))
+					return true;
+			return false;
+		}
+
 		public virtual ArrayList Records
 		{
 			get {return this.records;}

@@ -70,9 +70,11 @@ namespace RentaRa.WICReader.Controllers
         
         public abstract bool HasChanges();
 
+        public abstract bool FieldModified(string fieldName);
+
         bool IWICDataController.FieldChanged(string fieldName)
         {
-            return HasChanges();
+            return FieldModified(fieldName);
         }
 
         string IWICDataController.FieldValue(string fieldName)

@@ -95,7 +95,7 @@ namespace RentaRa.WICReader.WICFiles
             }
             set
             {
-                if (value - decimal.Ceiling(value) > new decimal(0.99) ||
+                if (decimal.Round(value, 2) != value ||
                     value < 0 ||
                     value > new decimal(999.99))
                 {
